@@ -203,7 +203,7 @@ namespace ZenneVan
             this.ClientSize = new System.Drawing.Size(801, 461);
             this.Controls.Add(this.MainContainer);
             this.Controls.Add(this.MenuBar);
-            this.Icon = global::ZenneVan.Properties.Resources.LanteTec;
+            this.Icon = global::ZenneVan.Properties.Resources.IeSIcon;
             this.Name = "GraphHelper";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Visualizzazione Grafico";

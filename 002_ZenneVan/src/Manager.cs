@@ -15,11 +15,6 @@ using System.Windows.Forms;
 
 namespace ZenneVan
 {
-	public delegate void DoubleClickDelegate();
-	public delegate void DataSourceChangedDelegate();
-	public delegate void SelectionChangedDelegate();
-	public delegate void FocusedRowChangedDelegate();
-
 	public partial class Manager : IManager
 	{
 		public enum EventMessages
@@ -266,7 +261,7 @@ namespace ZenneVan
 
 			// A data source type that matches neither branch leaves any earlier provider in place;
 			// on the first call dataProvider stays null and the next line throws.
-			if(dataSourceType == DataSourceType.Metax)
+			if(dataSourceType == DataSourceType.MDBClass)
 			{
 				dataProvider = new MDBDataProvider(this);
 			}
@@ -1419,6 +1414,15 @@ namespace ZenneVan
 						}
 					}
 				}
+			}
+		}
+
+		private void RestoreLayoutView(BaseView a_View)
+		{
+			string fileName = (a_View.Appearance is CardViewAppearances) ? m_CardLayoutFile : m_BandedLayoutFile;
+			if(fileName != "" && File.Exists(fileName))
+			{
+				a_View.Appearance.RestoreLayoutFromXml(fileName);
 			}
 		}
 		#endregion
