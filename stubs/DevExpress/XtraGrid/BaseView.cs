@@ -462,6 +462,11 @@ namespace DevExpress.XtraGrid.Views.Base
 
 		public void SetRowCellValue(int a_RowHandle, string a_FieldName, object a_Value)
 		{
+			if(a_RowHandle == GridControl.AutoFilterRowHandle)
+			{
+				SetAutoFilterValue(Columns[a_FieldName], a_Value);
+				return;
+			}
 			DataRow row = GetDataRow(a_RowHandle);
 			if(row == null || !row.Table.Columns.Contains(a_FieldName)) return;
 			if(row != m_NewRow && m_EditedRow != row)
@@ -472,6 +477,9 @@ namespace DevExpress.XtraGrid.Views.Base
 			row[a_FieldName] = a_Value ?? DBNull.Value;
 			LayoutChanged();
 		}
+
+		// A value for the auto-filter row cell of a column; a grid view turns it into the filter.
+		internal virtual void SetAutoFilterValue(GridColumn a_Column, object a_Value) { }
 
 		public string GetRowCellDisplayText(int a_RowHandle, GridColumn a_Column)
 		{

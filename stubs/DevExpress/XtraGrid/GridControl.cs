@@ -47,8 +47,16 @@ namespace DevExpress.XtraGrid
 			MainView = new DevExpress.XtraGrid.Views.Grid.GridView();
 		}
 
-		public void BeginInit() { }
-		public void EndInit() { }
+		// While the grid is initialised its views are loading.
+		public void BeginInit()
+		{
+			foreach(BaseView view in ViewCollection) view.BeginLoading();
+		}
+
+		public void EndInit()
+		{
+			foreach(BaseView view in ViewCollection) view.EndLoading();
+		}
 
 		public bool UseEmbeddedNavigator
 		{

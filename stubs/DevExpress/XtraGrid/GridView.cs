@@ -648,7 +648,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 				object value = editor.EditValue is DBNull ? null : editor.EditValue;
 				GridControl.Controls.Remove(editor);
 				editor.Dispose();
-				a_Column.FilterInfo = CreateFilterRowInfo(a_Column, ConvertFilterValue(a_Column, value));
+				SetAutoFilterValue(a_Column, value);
 			};
 			editor.KeyDown += (s, e) => { if(e.KeyCode == Keys.Enter) apply(); };
 			editor.LostFocus += (s, e) => apply();
@@ -656,8 +656,13 @@ namespace DevExpress.XtraGrid.Views.Grid
 			editor.Focus();
 		}
 
+		internal override void SetAutoFilterValue(GridColumn a_Column, object a_Value)
+		{
+			if(a_Column != null) a_Column.FilterInfo = CreateFilterRowInfo(a_Column, ConvertFilterValue(a_Column, a_Value));
+		}
+
 		// A typed filter value in the column's type where it converts; the text otherwise.
-		internal object ConvertFilterValue(GridColumn a_Column, object a_Value)
+		object ConvertFilterValue(GridColumn a_Column, object a_Value)
 		{
 			DataTable table = GridControl == null ? null : GridControl.DataTable;
 			if(!(a_Value is string) || table == null || !table.Columns.Contains(a_Column.FieldName)) return a_Value;
