@@ -1975,7 +1975,7 @@ namespace ZenneVan
             {
                 if (key.Length > 0)
                     key += ",";
-                key += row[col.Name].ToString();
+                key += row[col.Name, row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Default].ToString();
             }
             return key;
         }

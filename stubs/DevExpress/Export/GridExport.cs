@@ -102,13 +102,21 @@ namespace DevExpress.XtraGrid
 			return rows;
 		}
 
-		// A cell is a number when its value is numeric and the view shows the plain value.
+		// A cell is a number when its value is numeric and the view shows the plain value: the text
+		// reads back as that value (trailing zeros allowed; no grouping, currency or lookup text).
 		static ExportCell DataCell(string a_Text, object a_Value)
 		{
 			ExportCell cell = new ExportCell { Text = a_Text ?? "" };
 			TypeCode code = a_Value == null ? TypeCode.Empty : Type.GetTypeCode(a_Value.GetType());
-			if(code >= TypeCode.SByte && code <= TypeCode.Decimal && cell.Text == Convert.ToString(a_Value, CultureInfo.CurrentCulture))
-				cell.Number = Convert.ToDouble(a_Value, CultureInfo.InvariantCulture);
+			decimal shown;
+			if(code < TypeCode.SByte || code > TypeCode.Decimal || !decimal.TryParse(cell.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out shown)) return cell;
+			try
+			{
+				if(shown == Convert.ToDecimal(a_Value, CultureInfo.InvariantCulture)) cell.Number = (double)shown;
+			}
+			catch(OverflowException)
+			{
+			}
 			return cell;
 		}
 
@@ -166,7 +174,8 @@ namespace DevExpress.XtraGrid
 			a_Book.Close();
 		}
 
-		// A line per row, the cells joined by the separator; a spanning cell is followed by empty cells.
+		// A line per row, the cells joined by the separator (a cell holding it, a quote or a line break
+		// goes in quotes); a caption over several columns is followed by empty cells.
 		public void ExportToText(string a_FileName, DevExpress.XtraPrinting.TextExportOptions a_Options)
 		{
 			int columns;
@@ -177,7 +186,8 @@ namespace DevExpress.XtraGrid
 				List<string> cells = new List<string>();
 				foreach(ExportCell cell in row)
 				{
-					cells.Add(cell.Text);
+					bool quote = separator.Length > 0 && cell.Text.Contains(separator) || cell.Text.IndexOfAny(new char[] { '"', '\r', '\n' }) >= 0;
+					cells.Add(quote ? "\"" + cell.Text.Replace("\"", "\"\"") + "\"" : cell.Text);
 					if(row.IsHeader) for(int i = 1; i < cell.Span; i++) cells.Add("");
 				}
 				text.Append(string.Join(separator, cells.ToArray())).Append("\r\n");
@@ -226,6 +236,14 @@ namespace DevExpress.XtraGrid
 			foreach(ExportRow row in rows)
 				for(int i = 0, c = 0; i < row.Count; c += row[i].Span, i++)
 					if(row[i].Span == 1) widths[c] = Math.Max(widths[c], Math.Min(200, measure.MeasureString(row[i].Text, row.IsHeader ? bold : font).Width + 2 * pad));
+			// A caption or group row wider than its columns widens them evenly.
+			foreach(ExportRow row in rows)
+				for(int i = 0, c = 0; i < row.Count; c += row[i].Span, i++)
+				{
+					double need = Math.Min(400, measure.MeasureString(row[i].Text, row.IsHeader ? bold : font).Width + 2 * pad), have = 0;
+					for(int k = c; k < c + row[i].Span && k < columns; k++) have += widths[k];
+					if(need > have) for(int k = c; k < c + row[i].Span && k < columns; k++) widths[k] += (need - have) / row[i].Span;
+				}
 			double total = 0;
 			foreach(double w in widths) total += w;
 			PdfDocument doc = new PdfDocument();

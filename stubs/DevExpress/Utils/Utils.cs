@@ -91,7 +91,7 @@ namespace DevExpress.Utils
 			}
 			if(Equals(e.Info.Object, m_ShownObject)) return;
 			m_ShownObject = e.Info.Object;
-			m_ToolTip.Show(e.Info.Text, a_Control, a_Position.X + 12, a_Position.Y + 16, 5000);
+			if(a_Control.TopLevelControl is Form) m_ToolTip.Show(e.Info.Text, a_Control, a_Position.X + 12, a_Position.Y + 16, 5000);
 		}
 	}
 }

@@ -17,20 +17,76 @@ namespace DevExpress.XtraEditors
 	{
 	}
 
-	// An in-place editor: a text box whose value is read back as the column's value.
-	public class BaseEdit : TextBox
+	// An in-place editor: a text box whose text is read back as the column's value.
+	public class BaseEdit : UserControl
 	{
-		internal object EditValue
+		protected Control m_Inner;
+
+		public BaseEdit()
 		{
-			get { return Text.Length == 0 ? (object)DBNull.Value : Text; }
-			set { Text = (value == null || value is DBNull) ? "" : Convert.ToString(value, CultureInfo.CurrentCulture); }
+			m_Inner = CreateInner();
+			m_Inner.Dock = DockStyle.Fill;
+			m_Inner.KeyDown += (s, e) => OnKeyDown(e);
+			m_Inner.LostFocus += (s, e) => OnLostFocus(e);
+			Controls.Add(m_Inner);
+		}
+
+		protected virtual Control CreateInner() { return new TextBox(); }
+
+		public new void Focus() { m_Inner.Focus(); }
+
+		internal virtual object EditValue
+		{
+			get { return m_Inner.Text.Length == 0 ? (object)DBNull.Value : m_Inner.Text; }
+			set { m_Inner.Text = (value == null || value is DBNull) ? "" : Convert.ToString(value, CultureInfo.CurrentCulture); }
 		}
 	}
 
 	// In-place lookup editor: a drop-down of the lookup's descriptions that gives back the code.
 	public class LookUpEdit : BaseEdit
 	{
+		object m_Value = DBNull.Value;
+
 		public RepositoryItemLookUpEdit Properties { get; } = new RepositoryItemLookUpEdit();
+
+		protected override Control CreateInner()
+		{
+			ComboBox combo = new ComboBox();
+			combo.DropDownStyle = ComboBoxStyle.DropDownList;
+			combo.DropDown += (s, e) => Fill();
+			combo.SelectionChangeCommitted += (s, e) => m_Value = ((Item)combo.SelectedItem).Code;
+			return combo;
+		}
+
+		class Item
+		{
+			internal object Code;
+			internal string Text;
+			public override string ToString() { return Text; }
+		}
+
+		// Lists the rows of the current DataSource, which the view may narrow once the editor shows.
+		void Fill()
+		{
+			ComboBox combo = (ComboBox)m_Inner;
+			combo.Items.Clear();
+			foreach(DataRowView row in Properties.Rows())
+			{
+				Item item = new Item { Code = row[Properties.ValueMember], Text = Convert.ToString(row[Properties.DisplayMember]) };
+				combo.Items.Add(item);
+				if(Convert.ToString(item.Code) == Convert.ToString(m_Value)) combo.SelectedItem = item;
+			}
+		}
+
+		internal override object EditValue
+		{
+			get { return m_Value; }
+			set
+			{
+				m_Value = value ?? DBNull.Value;
+				Fill();
+			}
+		}
 	}
 }
 
@@ -141,14 +197,19 @@ namespace DevExpress.XtraEditors.Repository
 		public string ValueMember { get; set; } = "";
 		public string DisplayMember { get; set; } = "";
 
+		// The rows of the DataSource, a DataTable or a DataView.
+		internal IEnumerable<DataRowView> Rows()
+		{
+			DataView view = DataSource is DataTable ? ((DataTable)DataSource).DefaultView : DataSource as DataView;
+			if(view == null) yield break;
+			foreach(DataRowView row in view) yield return row;
+		}
+
 		// The description of the row whose code is a_Code; null when no row has it.
 		internal string FindDescription(object a_Code)
 		{
-			IEnumerable<DataRowView> rows = DataSource is DataTable ? ((DataTable)DataSource).DefaultView.Cast() :
-				DataSource is DataView ? ((DataView)DataSource).Cast() : null;
-			if(rows == null) return null;
 			string code = Convert.ToString(a_Code, CultureInfo.InvariantCulture);
-			foreach(DataRowView row in rows)
+			foreach(DataRowView row in Rows())
 				if(Convert.ToString(row[ValueMember], CultureInfo.InvariantCulture) == code) return Convert.ToString(row[DisplayMember]);
 			return null;
 		}
@@ -181,14 +242,6 @@ namespace DevExpress.XtraEditors.Repository
 				texts.Add(FindDescription(c) ?? c);
 			}
 			return string.Join(SeparatorChar + " ", texts.ToArray());
-		}
-	}
-
-	static class DataViewExtensions
-	{
-		internal static IEnumerable<DataRowView> Cast(this DataView a_View)
-		{
-			foreach(DataRowView row in a_View) yield return row;
 		}
 	}
 }
