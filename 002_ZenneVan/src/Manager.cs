@@ -269,6 +269,7 @@ namespace ZenneVan
 			{
 				dataProvider = new SQLDataProvider();
 			}
+			dataProvider.OnLanguageChanged(this, new EventArgs());
 
 			return dataProvider.LoadStructure(connString, classIdOrExpression, out error);
 		}
@@ -1164,6 +1165,7 @@ namespace ZenneVan
 		{
 			MDBForm form = GetFormByHandle(formHandle);
 		}
+			MessageBox.Show(String.Format("Larghezza: {0}, Altezza: {1}", form.Width, form.Height));
 		#endregion
 		#region Handler answers
 		private void Grid_DoubleClick(object sender, EventArgs e)

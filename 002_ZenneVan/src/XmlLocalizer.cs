@@ -64,7 +64,7 @@ namespace ZenneVan
 
 			try
 			{
-				// Only the first call reads a file; later calls return true without loading.
+				// Only the first successful call reads a file; later calls return true without loading.
 				if(m_Parser == null)
 				{
 					m_Parser	= new XmlDocument();
@@ -73,6 +73,7 @@ namespace ZenneVan
 			}
 			catch(Exception ex)
 			{
+				m_Parser	= null;
 				a_ErrMsg	= ex.Message;
 				return false;
 			}

@@ -125,6 +125,7 @@ namespace DevExpress.XtraGrid.Views.Base
 		internal abstract void DataSourceChanged();
 		internal abstract void Draw(Graphics a_Graphics, Rectangle a_Bounds);
 		internal virtual void MouseDown(MouseEventArgs e) { }
+		internal virtual void MouseUp(MouseEventArgs e) { }
 		internal virtual void MouseDoubleClick(MouseEventArgs e) { }
 		internal virtual void KeyDown(KeyEventArgs e) { }
 		internal virtual int ContentHeight { get { return 0; } }

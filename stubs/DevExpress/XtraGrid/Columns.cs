@@ -261,9 +261,17 @@ namespace DevExpress.XtraGrid
 				}
 				return best;
 			}
-			double sum = 0;
-			foreach(object v in values) sum += Convert.ToDouble(v, CultureInfo.CurrentCulture);
-			return SummaryType == SummaryItemType.Sum ? sum : sum / values.Count;
+			// Sum and average take the numbers among the values.
+			double sum = 0, d;
+			int count = 0;
+			foreach(object v in values)
+				if(!(v is string) && double.TryParse(Convert.ToString(v, CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out d))
+				{
+					sum += d;
+					count++;
+				}
+			if(count == 0) return null;
+			return SummaryType == SummaryItemType.Sum ? sum : sum / count;
 		}
 	}
 

@@ -152,6 +152,12 @@ namespace DevExpress.XtraGrid
 			if(m_MainView != null) m_MainView.MouseDown(e);
 		}
 
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			if(m_MainView != null) m_MainView.MouseUp(e);
+		}
+
 		protected override void OnMouseDoubleClick(MouseEventArgs e)
 		{
 			base.OnMouseDoubleClick(e);

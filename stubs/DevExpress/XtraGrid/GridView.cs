@@ -573,16 +573,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			if(hit.InColumnHeader && hit.Column != null)
 			{
 				if(e.Button == MouseButtons.Right) ShowColumnMenu(hit.Column, e.Location);
-				else
-				{
-					BeginSort();
-					ColumnSortOrder order = hit.Column.SortOrder == ColumnSortOrder.Ascending ? ColumnSortOrder.Descending : ColumnSortOrder.Ascending;
-					if((Control.ModifierKeys & Keys.Shift) == 0)
-						foreach(GridColumn col in Columns)
-							if(col != hit.Column && col.GroupIndex < 0) col.SortOrder = ColumnSortOrder.None;
-					hit.Column.SortOrder = order;
-					EndSort();
-				}
+				else State = GridState.ColumnDown;
 				return;
 			}
 			if(hit.InGroupPanel && hit.Column != null && e.Button == MouseButtons.Right)
@@ -616,6 +607,28 @@ namespace DevExpress.XtraGrid.Views.Grid
 			}
 		}
 
+		// A header let go over the group panel groups by its column; over itself it sorts.
+		internal override void MouseUp(MouseEventArgs e)
+		{
+			if(State != GridState.ColumnDown) return;
+			State = GridState.Normal;
+			GridColumn column = ((GridHandler)Handler).DownPointHitInfo.Column;
+			GridHitInfo hit = CalcHitInfo(e.Location);
+			if(hit.InGroupPanel)
+			{
+				if(column.GroupIndex < 0) column.GroupIndex = GroupedColumnList().Count;
+				return;
+			}
+			if(hit.Column != column) return;
+			BeginSort();
+			ColumnSortOrder order = column.SortOrder == ColumnSortOrder.Ascending ? ColumnSortOrder.Descending : ColumnSortOrder.Ascending;
+			if((Control.ModifierKeys & Keys.Shift) == 0)
+				foreach(GridColumn col in Columns)
+					if(col != column && col.GroupIndex < 0) col.SortOrder = ColumnSortOrder.None;
+			column.SortOrder = order;
+			EndSort();
+		}
+
 		internal override void MouseDoubleClick(MouseEventArgs e)
 		{
 			GridHitInfo hit = CalcHitInfo(e.Location);
@@ -630,6 +643,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			else if(e.KeyCode == Keys.Up && index > 0) FocusedRowHandle = handles[index - 1];
 			else if(e.KeyCode == Keys.F2 || e.KeyCode == Keys.Enter) ShowEditor();
 			else if(e.KeyCode == Keys.Escape) CancelCurrentRow();
+			else if(e.KeyCode == Keys.A && e.Control && OptionsSelection.MultiSelect) SelectAll();
 		}
 
 		// The filter row's editor: its value goes through CreateFilterRowInfo into the column.
@@ -708,6 +722,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			foreach(SummaryItemType type in new SummaryItemType[] { SummaryItemType.Sum, SummaryItemType.Min, SummaryItemType.Max, SummaryItemType.Count, SummaryItemType.Average, SummaryItemType.None })
 			{
 				SummaryItemType t = type;
+				if((t == SummaryItemType.Sum || t == SummaryItemType.Average) && !IsNumeric(a_Column)) continue;
 				menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem(t.ToString(), (s, e) => ApplySummary(a_Column, t)));
 			}
 			if(PopupMenuShowing != null) PopupMenuShowing(this, new PopupMenuShowingEventArgs(GridMenuType.Summary, menu));
