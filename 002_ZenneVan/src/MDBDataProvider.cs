@@ -1085,7 +1085,7 @@ namespace ZenneVan
             catch (OleDbException)
             {
                 OleDbCommand myCommand = new OleDbCommand
-                    ("create table [$$ZenneVanFilters]", connection);
+                    ("create table [$$ZenneVanFilters] (Filter char(50), DataSource char(50), FieldName char(50))", connection);
                 myCommand.ExecuteNonQuery(); 
             }
             catch (Exception e)
@@ -1132,8 +1132,10 @@ namespace ZenneVan
             }
             catch (OleDbException)
             {
+                // Access has MEMO for long text, SQL Server VARCHAR(MAX)
+                string field = mdbApp.DBType == EDBType.dbtMDB2000 ? "MEMO" : "VARCHAR(MAX)";
                 OleDbCommand myCommand = new OleDbCommand
-                    ("create table [" + tblName + "]", connection);
+                    ("create table [" + tblName + "] (Blocco " + field + ")", connection);
                 myCommand.ExecuteNonQuery();
             }
             catch (Exception e)
@@ -1142,16 +1144,59 @@ namespace ZenneVan
             }
         }
 
+        /// <summary>
+        /// Keeps only the filter block of the layout, from ActiveFilterString up to the character
+        /// before GroupSummarySortInfoState, as the table's single row.
+        /// </summary>
         public void SaveStyleTable(string tblName, string value, out string errorMessage)
         {
             errorMessage = "";
+
+            try
+            {
+                new OleDbCommand("DELETE FROM [" + tblName + "]", connection).ExecuteNonQuery();
+
+                int begin = value.IndexOf("<property name=\"ActiveFilterString\"");
+                if (begin != -1)
+                {
+                    int end = value.IndexOf("<property name=\"GroupSummarySortInfoState\"");
+                    OleDbCommand myCommand = new OleDbCommand
+                        ("INSERT INTO [" + tblName + "] (Blocco) VALUES (?)", connection);
+                    myCommand.Parameters.AddWithValue("@blocco", value.Substring(begin, end - begin - 1));
+                    myCommand.ExecuteNonQuery();
+                }
+            }
+            catch (Exception e)
+            {
+                errorMessage = e.Message;
+            }
         }
 
+        /// <summary>
+        /// Puts the stored block in place of the layout's own filter block, or before
+        /// GroupSummarySortInfoState when the layout has none.
+        /// </summary>
         public string LoadStyleTable(string tblName, string value, out string errorMessage)
         {
             errorMessage = "";
+            string newValue = value;
 
-            return "";
+            try
+            {
+                object block = new OleDbCommand("SELECT Blocco FROM [" + tblName + "]", connection).ExecuteScalar();
+                int start = value.IndexOf("<");
+                int end = value.IndexOf("<property name=\"GroupSummarySortInfoState\"");
+                int begin = value.IndexOf("<property name=\"ActiveFilterString\"");
+                if (begin == -1)
+                    begin = end;
+                newValue = value.Substring(start, begin - start) + (block == null ? "" : block.ToString()) + value.Substring(end - start);
+            }
+            catch (Exception e)
+            {
+                errorMessage = e.Message;
+            }
+
+            return newValue;
         }
 
 

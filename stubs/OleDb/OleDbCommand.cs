@@ -159,7 +159,8 @@ namespace System.Data.OleDb
 		/// <summary>
 		/// Rewrites the Access SQL that the program sends into SQLite SQL:
 		/// "DELETE * FROM" becomes "DELETE FROM"; the type "VARCHAR(MAX)" becomes "VARCHAR" (SQLite
-		/// takes only numbers there); "([a].[b] + [c])" joining text becomes
+		/// takes only numbers there); a date "#MM/dd/yyyy#" becomes the text 'yyyy-MM-dd' (with
+		/// " HH:mm:ss" when it has a time) as the dates are kept; "([a].[b] + [c])" joining text becomes
 		/// "([a].[b] || [c])"; "SELECT TOP n ..." becomes "SELECT * FROM (SELECT ... LIMIT n)", the
 		/// select ending at a UNION, a closing parenthesis or the end, and, for a branch after a
 		/// UNION, also at the ORDER BY of the whole statement.
@@ -168,6 +169,12 @@ namespace System.Data.OleDb
 		{
 			string sql = Regex.Replace(a_Sql, @"\bDELETE\s+\*\s+FROM\b", "DELETE FROM", RegexOptions.IgnoreCase);
 			sql = Regex.Replace(sql, @"\b(N?VARCHAR)\s*\(\s*MAX\s*\)", "$1", RegexOptions.IgnoreCase);
+			sql = Regex.Replace(sql, @"#(\d{1,2}/\d{1,2}/\d{4}( \d{1,2}:\d{2}(:\d{2})?)?)#", a_Match =>
+			{
+				DateTime date = DateTime.Parse(a_Match.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+				string format = date.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss";
+				return "'" + date.ToString(format, System.Globalization.CultureInfo.InvariantCulture) + "'";
+			});
 
 			const string column = @"\[[^\]]*\](\s*\.\s*\[[^\]]*\])?";
 			sql = Regex.Replace(sql, @"\(\s*" + column + @"(\s*\+\s*" + column + @")+\s*\)",

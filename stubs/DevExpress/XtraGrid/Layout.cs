@@ -51,7 +51,7 @@ namespace DevExpress.XtraGrid.Views.Base
 			using(XmlReader r = XmlReader.Create(a_Stream, new XmlReaderSettings { CloseInput = false }))
 			{
 				r.MoveToContent();
-				root = (XElement)XNode.ReadFrom(r);
+				root = XElement.Load(r.ReadSubtree());
 			}
 			BeginLoading();
 			BeginSort();
