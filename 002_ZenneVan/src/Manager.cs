@@ -461,6 +461,7 @@ namespace ZenneVan
 						{
 							CustomBandedViewExportLink bandedViewExportLink = new CustomBandedViewExportLink(form.Grid.MainView, exportProvider);
 							bandedViewExportLink.ExportAll = saveAll;
+							bandedViewExportLink.exportHeader = exportHeader;
 							// ExportCellsAsDisplayText is set to true and then to false below, so
 							// the later value wins and raw values are exported.
 							bandedViewExportLink.ExportCellsAsDisplayText = true;
@@ -1164,8 +1165,8 @@ namespace ZenneVan
 		public void ShowSizes(long formHandle)
 		{
 			MDBForm form = GetFormByHandle(formHandle);
-		}
 			MessageBox.Show(String.Format("Larghezza: {0}, Altezza: {1}", form.Width, form.Height));
+		}
 		#endregion
 		#region Handler answers
 		private void Grid_DoubleClick(object sender, EventArgs e)
