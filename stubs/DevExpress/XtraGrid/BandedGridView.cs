@@ -143,7 +143,7 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
 				foreach(GridColumn col in columns)
 					if(((BandedGridColumn)col).OwnerBand == band) width += col.Width;
 				if(width == 0) continue;
-				a_Cells.Add(new LayoutCell { Bounds = new System.Drawing.Rectangle(x, a_Top, width, HeaderPixels), Kind = CellKind.Band, Band = band, Text = band.Caption });
+				a_Cells.Add(new LayoutCell { Bounds = new System.Drawing.Rectangle(x, a_Top, width, HeaderPixels), Kind = CellKind.Band, Text = band.Caption });
 				x += width;
 			}
 			return HeaderPixels;

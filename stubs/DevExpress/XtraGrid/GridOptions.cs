@@ -32,7 +32,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 	public class GridOptionsBehavior : ColumnViewOptionsBehavior
 	{
-		public bool AllowZoomDetail { get; set; } = true;
 		public bool AutoMoveRowFocus { get; set; } = true;
 
 		internal bool ShouldSerializeCore(object a_Owner) { return true; }

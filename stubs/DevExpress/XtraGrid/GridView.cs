@@ -305,7 +305,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 			internal CellKind Kind;
 			internal int RowHandle = GridControl.InvalidRowHandle;
 			internal GridColumn Column;
-			internal object Band;
 			internal string Text;
 		}
 
@@ -572,8 +571,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 			((GridHandler)Handler).DownPointHitInfo = hit;
 			if(hit.InColumnHeader && hit.Column != null)
 			{
-				if(e.Button == MouseButtons.Right) ShowColumnMenu(hit.Column, e.Location);
-				else State = GridState.ColumnDown;
+				if(e.Button != MouseButtons.Right) State = GridState.ColumnDown;
+				else if(OptionsMenu.EnableColumnMenu) ShowColumnMenu(hit.Column, e.Location);
 				return;
 			}
 			if(hit.InGroupPanel && hit.Column != null && e.Button == MouseButtons.Right)
@@ -581,7 +580,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 				hit.Column.GroupIndex = -1;
 				return;
 			}
-			if(hit.InFooter && hit.Column != null && e.Button == MouseButtons.Right)
+			if(hit.InFooter && hit.Column != null && e.Button == MouseButtons.Right && OptionsMenu.EnableFooterMenu)
 			{
 				ShowFooterMenu(hit.Column, e.Location);
 				return;
