@@ -151,6 +151,22 @@ namespace ZenneVan.Tests
 		}
 
 		[Fact]
+		public void DocumentEditor_ListsTheDocumentsOfTheRow()
+		{
+			using(TestDatabase db = new TestDatabase())
+			{
+				Manager m = db.Load("ORDERS");
+				m.EnableEdit(db.Form, true);
+				ColumnView view = MainView(db);
+				view.FocusedColumn = view.Columns["DOCUMENT"];
+				view.ShowEditor();
+				DataView documents = (DataView)((DevExpress.XtraEditors.LookUpEdit)view.ActiveEditor).Properties.DataSource;
+				Assert.Equal(2, documents.Count);
+				m.CloseEditor(db.Form);
+			}
+		}
+
+		[Fact]
 		public void UndoChanges_RejectsPendingEdits()
 		{
 			using(TestDatabase db = new TestDatabase())
