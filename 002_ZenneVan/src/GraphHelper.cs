@@ -134,9 +134,10 @@ public partial class GraphHelper : Form
                 return;
             }
 
-            // In update mode the combo box still shows the name the graph was loaded under, so a
-            // changed text box value means a rename before the update.
-            if (shortDescription != ComboBoxDescriptionList.Text)
+            // In update mode ("Aggiorna") the combo box still shows the name the graph was loaded
+            // under, so a changed text box value means a rename before the update; an overwrite
+            // from "Salva" updates the chart of that name as it is.
+            if (SaveButton.Text != "Salva" && shortDescription != ComboBoxDescriptionList.Text)
             {
                 // Rename runs first so that UpdateGraph finds the record under its new
                 // description.

@@ -1327,10 +1327,6 @@ namespace ZenneVan
             }
         }
 
-        /// <summary>
-        /// Charts are matched here by description alone, so every chart with that name is renamed
-        /// in all tables, not only in the current one.
-        /// </summary>
         public void RenameGraph(string newName, string oldName, out string errorMessage)
         {
             errorMessage = "";
@@ -1338,10 +1334,11 @@ namespace ZenneVan
             try
             {
                 OleDbCommand myCommand = new OleDbCommand(
-                    "update [$$GraphList] set ShortDescription = ? where ShortDescription = ?",
+                    "update [$$GraphList] set ShortDescription = ? where ShortDescription = ? and TableName = ?",
                     connection);
                 myCommand.Parameters.AddWithValue("@newName", newName ?? "");
                 myCommand.Parameters.AddWithValue("@oldName", oldName ?? "");
+                myCommand.Parameters.AddWithValue("@tableName", m_TableName ?? "");
                 myCommand.ExecuteNonQuery();
             }
             catch (OleDbException e)

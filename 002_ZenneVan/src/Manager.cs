@@ -1270,10 +1270,10 @@ namespace ZenneVan
 
             //Filter
             default_where = GetFilterSql();
-            // The grid filter is added straight after the base SQL filter, so the chart's data
+            // The grid filter is joined to the base SQL filter with AND, so the chart's data
             // follows what the user sees. The base filter is put back and the data reloaded after
             // the dialog closes.
-            current_where = default_where + m_AdditionalFilterSQL;
+            current_where = (default_where.Length > 0 && m_AdditionalFilterSQL.Length > 0) ? "(" + default_where + ") AND (" + m_AdditionalFilterSQL + ")" : default_where + m_AdditionalFilterSQL;
             dataProvider.SetFilterSql(current_where);
 
             LoadData(out err);

@@ -688,16 +688,15 @@ namespace ZenneVan
 			errorMessage = "";
 			try
 			{
-				// The rename matches on ShortDescription only, so charts with that name in every
-				// table are renamed.
 				string sql =
 							"update [$$GraphList] " +
 							"set ShortDescription = ? " +
-							"where ShortDescription = ?";
+							"where ShortDescription = ? and TableName = ?";
 
 				OleDbCommand cmd = new OleDbCommand(sql, m_Connection);
 				cmd.Parameters.AddWithValue("@newName", newName);
 				cmd.Parameters.AddWithValue("@oldName", oldName);
+				cmd.Parameters.AddWithValue("@tableName", m_TableName);
 				cmd.ExecuteNonQuery();
 
 			}

@@ -47,7 +47,7 @@ public class Series
     }
 }
 
-/// <summary>The series of a chart; any change repaints the chart that owns it.</summary>
+/// <summary>The series of a chart; adding or clearing repaints the chart that owns it.</summary>
 public class SeriesCollection : Collection<Series>
 {
     private readonly ChartControl owner;
@@ -57,22 +57,6 @@ public class SeriesCollection : Collection<Series>
         this.owner = owner;
     }
 
-    /// <summary>The series with this name, or null.</summary>
-    public Series this[string name]
-    {
-        get
-        {
-            foreach (Series series in this)
-            {
-                if (series.Name == name)
-                {
-                    return series;
-                }
-            }
-            return null;
-        }
-    }
-
     protected override void InsertItem(int index, Series item)
     {
         if (item == null)
@@ -80,22 +64,6 @@ public class SeriesCollection : Collection<Series>
             throw new ArgumentNullException(nameof(item));
         }
         base.InsertItem(index, item);
-        owner.Invalidate();
-    }
-
-    protected override void SetItem(int index, Series item)
-    {
-        if (item == null)
-        {
-            throw new ArgumentNullException(nameof(item));
-        }
-        base.SetItem(index, item);
-        owner.Invalidate();
-    }
-
-    protected override void RemoveItem(int index)
-    {
-        base.RemoveItem(index);
         owner.Invalidate();
     }
 
