@@ -49,7 +49,6 @@ namespace DevExpress.XtraGrid.Views.Base
 	public class ValidateRowEventArgs : RowObjectEventArgs
 	{
 		public bool Valid { get; set; } = true;
-		public string ErrorText { get; set; } = "";
 
 		public ValidateRowEventArgs(int a_RowHandle, object a_Row) : base(a_RowHandle, a_Row) { }
 	}
