@@ -11,6 +11,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using System.Xml.Linq;
 using ZedGraph;
 
 namespace DevExpress.XtraCharts;
@@ -43,17 +44,13 @@ public class ChartControl : Control
 
     public SeriesCollection Series { get; }
 
-    /// <summary>The table the series read; only a DataTable (or null) is accepted.</summary>
+    /// <summary>The DataTable the series read.</summary>
     public object DataSource
     {
         get { return dataSource; }
         set
         {
-            if (value != null && !(value is DataTable))
-            {
-                throw new ArgumentException("ChartControl.DataSource must be a DataTable.", nameof(value));
-            }
-            dataSource = (DataTable)value;
+            dataSource = value as DataTable;
             Invalidate();
         }
     }
@@ -100,51 +97,21 @@ public class ChartControl : Control
     /// </summary>
     public void LoadFromStream(Stream stream)
     {
-        XmlReaderSettings settings = new XmlReaderSettings
-        {
-            IgnoreComments = true,
-            IgnoreWhitespace = true,
-            IgnoreProcessingInstructions = true,
-            CloseInput = false
-        };
-        List<Series> loaded = new List<Series>();
-        using (XmlReader reader = XmlReader.Create(stream, settings))
+        XElement root;
+        using (XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { CloseInput = false }))
         {
             reader.MoveToContent();
-            if (reader.NodeType != XmlNodeType.Element || reader.LocalName != RootElement)
-            {
-                throw new XmlException("The stream does not hold a chart: root element <" + RootElement + "> expected.");
-            }
-            if (!reader.IsEmptyElement)
-            {
-                int rootDepth = reader.Depth;
-                reader.Read();
-                while (!(reader.NodeType == XmlNodeType.EndElement && reader.Depth == rootDepth))
-                {
-                    if (reader.EOF)
-                    {
-                        throw new XmlException("The chart XML ends before </" + RootElement + ">.");
-                    }
-                    if (reader.NodeType == XmlNodeType.Element)
-                    {
-                        if (reader.LocalName == SeriesElement)
-                        {
-                            loaded.Add(ReadSeries(reader));
-                        }
-                        reader.Skip();
-                    }
-                    else
-                    {
-                        reader.Read();
-                    }
-                }
-            }
+            root = XElement.Load(reader.ReadSubtree());
+        }
+        if (root.Name != RootElement)
+        {
+            throw new XmlException("The stream does not hold a chart: root element <" + RootElement + "> expected.");
         }
 
         Series.Clear();
-        foreach (Series series in loaded)
+        foreach (XElement element in root.Elements(SeriesElement))
         {
-            Series.Add(series);
+            Series.Add(ReadSeries(element));
         }
     }
 
@@ -214,19 +181,19 @@ public class ChartControl : Control
         }
     }
 
-    private static Series ReadSeries(XmlReader reader)
+    private static Series ReadSeries(XElement element)
     {
         // An unknown view name (for example from a newer writer) falls back to Bar so the chart
         // still loads.
         ViewType viewType;
-        if (!Enum.TryParse(reader.GetAttribute("View") ?? "", true, out viewType))
+        if (!Enum.TryParse((string)element.Attribute("View") ?? "", true, out viewType))
         {
             viewType = ViewType.Bar;
         }
-        return new Series(reader.GetAttribute("Name") ?? "", viewType)
+        return new Series((string)element.Attribute("Name") ?? "", viewType)
         {
-            ArgumentDataMember = reader.GetAttribute("ArgumentDataMember") ?? "",
-            ValueDataMember = reader.GetAttribute("ValueDataMember") ?? ""
+            ArgumentDataMember = (string)element.Attribute("ArgumentDataMember") ?? "",
+            ValueDataMember = (string)element.Attribute("ValueDataMember") ?? ""
         };
     }
 
