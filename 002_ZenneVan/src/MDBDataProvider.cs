@@ -619,6 +619,8 @@ namespace ZenneVan
                         {
                             DataRow fetchedMultiSelectRow = multiSelectResult[0];
                             classTableRow[multiSelectField] = fetchedMultiSelectRow["ToKeys"];
+                            // I valori iniettati sono lo stato caricato della riga: non è modificata
+                            classTableRow.AcceptChanges();
                         }
 
                     }

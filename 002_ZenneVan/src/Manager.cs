@@ -35,6 +35,7 @@ namespace ZenneVan
 		private string					m_AdditionalFilterSQL = "";
 
 		private string					m_ChartFieldName = "";
+		private GridView				m_ChartView;
 
 		private string					m_BandedLayoutFile = "";
 		private string					m_CardLayoutFile = "";
@@ -327,6 +328,14 @@ namespace ZenneVan
 			if(form.Grid.MainView is BandedGridView)
 			{
 				((BandedGridView)form.Grid.MainView).BestFitColumns();
+				// Best fit cannot size long-text fields well: they get memoWidth.
+				foreach(GridColumn column in ((BandedGridView)form.Grid.MainView).Columns)
+				{
+					if(dataProvider.IsColumnLongText(column.FieldName))
+					{
+						column.Width = memoWidth;
+					}
+				}
 			}
 		}
 
@@ -336,6 +345,7 @@ namespace ZenneVan
 			MDBForm		form = GetFormByHandle(formHandle);
 			DevExpress.XtraExport.IExportProvider exportProvider = null;
 			bool[] visibility = null;
+			int[] visibleIndex = null;
 			string[] formatString = null;
 			// Grid column name separator is comm not semi-comma so index visible column:
 			string[] visibleNames = visibleColumns.Split(',');
@@ -353,10 +363,11 @@ namespace ZenneVan
 				bandedView.OptionsPrint.PrintSelectedRowsOnly = !saveAll;
 				bandedView.OptionsPrint.PrintDetails = true;
 
-				// Column visibility, format strings and band visibility are saved here and put
-				// back in the finally block. Export only changes the on-screen layout for its own
-				// duration.
+				// Column visibility and order, format strings and band visibility are saved here
+				// and put back in the finally block. Export only changes the on-screen layout for
+				// its own duration.
 				visibility = new bool[bandedView.Columns.Count];
+				visibleIndex = GetVisibleIndex(bandedView);
 				visibilityBands = new bool[bandedView.Bands.Count];
 				formatString = new string[bandedView.Columns.Count];
 				for(int i=0; i<bandedView.Columns.Count; i++)
@@ -410,6 +421,7 @@ namespace ZenneVan
 				viewCard.OptionsPrint.PrintSelectedCardsOnly = !saveAll;
 
 				visibility = new bool[viewCard.Columns.Count];
+				visibleIndex = GetVisibleIndex(viewCard);
 				formatString = new string[viewCard.Columns.Count];
 				for(int i=0; i<viewCard.Columns.Count; i++)
 				{
@@ -545,6 +557,7 @@ namespace ZenneVan
 						bandedView.Columns[i].Visible = visibility[i];
 						bandedView.Columns[i].DisplayFormat.FormatString = formatString[i];
 					}
+					RestoreVisibleIndex(bandedView, visibleIndex);
 					for(int i=0; i<bandedView.Bands.Count; i++)
 					{
 						bandedView.Bands[i].Visible = visibilityBands[i];
@@ -557,11 +570,39 @@ namespace ZenneVan
 						viewCard.Columns[i].Visible = visibility[i];
 						viewCard.Columns[i].DisplayFormat.FormatString = formatString[i];
 					}
+					RestoreVisibleIndex(viewCard, visibleIndex);
 				}
 			}
 
 			// True is returned even when the export threw; the failure is only shown to the user.
 			return true;
+		}
+
+		// The place of each column among the shown ones, read before export hides any.
+		private static int[] GetVisibleIndex(ColumnView view)
+		{
+			int[] visibleIndex = new int[view.Columns.Count];
+			for(int i=0; i<view.Columns.Count; i++)
+			{
+				visibleIndex[i] = view.Columns[i].VisibleIndex;
+			}
+			return visibleIndex;
+		}
+
+		// A column shown again goes to the end: the shown columns are put back in their order,
+		// the first one first.
+		private static void RestoreVisibleIndex(ColumnView view, int[] visibleIndex)
+		{
+			for(int index=0; index<view.Columns.Count; index++)
+			{
+				for(int i=0; i<view.Columns.Count; i++)
+				{
+					if(visibleIndex[i] == index)
+					{
+						view.Columns[i].VisibleIndex = index;
+					}
+				}
+			}
 		}
 
 		public bool LocateRow(long formHandle, object[] values)
@@ -1183,10 +1224,9 @@ namespace ZenneVan
 
 		private void tooltipController_GetActiveObjectInfo(object sender, DevExpress.Utils.ToolTipControllerGetActiveObjectInfoEventArgs e)
 		{
-			// The tooltip only ever checks the grid of the first attached form; controls from
-			// other forms never match.
-			DevExpress.XtraGrid.GridControl gridControl = ((MDBForm)m_Forms[0]).Grid;
-			if(e.Info == null && e.SelectedControl == gridControl)
+			// Each form's grid has its own controller: the grid under the mouse is served.
+			DevExpress.XtraGrid.GridControl gridControl = e.SelectedControl as DevExpress.XtraGrid.GridControl;
+			if(e.Info == null && gridControl != null)
 			{
         DevExpress.XtraGrid.Views.Grid.GridView gridView = gridControl.GetViewAt(e.ControlMousePosition) as DevExpress.XtraGrid.Views.Grid.GridView;
         if (gridView == null)
@@ -1253,20 +1293,9 @@ namespace ZenneVan
 		private void chartItem_Click(object sender, EventArgs e)
 		{
 			string err = "", default_where = "", current_where = "";
-            //Filter
-            foreach (object tmp in m_Forms)
-            {
-                //Grid of selected form
-                MDBForm formToshow = ((MDBForm)tmp);
-                DevExpress.XtraGrid.GridControl gridToshow = (DevExpress.XtraGrid.GridControl)System.Linq.Enumerable.Single(System.Linq.Enumerable.OfType<DevExpress.XtraGrid.GridControl>(formToshow.Controls));
-                BaseView baseView = gridToshow.MainView;
-                DevExpress.XtraGrid.Views.Grid.GridView gridView = baseView as DevExpress.XtraGrid.Views.Grid.GridView;
-                DevExpress.Data.Filtering.CriteriaOperator activeFilter = gridView.ActiveFilterCriteria;
-
-                // Each form overwrites the filter, so only the active filter of the last form in
-                // the list is used. The loop assumes every main view is a GridView.
-                m_AdditionalFilterSQL = DevExpress.Data.Filtering.CriteriaToWhereClauseHelper.GetDataSetWhere(activeFilter);
-            }
+            //Filter of the grid whose column menu was used
+            DevExpress.Data.Filtering.CriteriaOperator activeFilter = m_ChartView.ActiveFilterCriteria;
+            m_AdditionalFilterSQL = DevExpress.Data.Filtering.CriteriaToWhereClauseHelper.GetDataSetWhere(activeFilter);
 
             //Filter
             default_where = GetFilterSql();
@@ -1304,6 +1333,7 @@ namespace ZenneVan
 				if (!enableChart)
 				{
 					m_ChartFieldName = menu.Column.FieldName;
+					m_ChartView = (GridView)sender;
 
 					DevExpress.Utils.Menu.DXMenuItem iChart = new DevExpress.Utils.Menu.DXMenuItem(m_Localizer["Chart"], new EventHandler(chartItem_Click))
 					{

@@ -71,6 +71,8 @@ namespace ZenneVan.Tests
 				manager.SetFilterSql("AMOUNT > 100 OR ID = 6");
 				manager.LoadData(out error);
 				MainView(db).ActiveFilterString = "[CATEGORY] = 'HW'";
+				// Another form, showing its card view, does not change the chart's rows.
+				db.AddForm(GridType.Card);
 
 				List<int> charted = null;
 				Timer timer = new Timer { Interval = 50 };

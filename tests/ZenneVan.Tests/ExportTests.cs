@@ -72,19 +72,23 @@ namespace ZenneVan.Tests
 			{
 				Manager m = db.Load("ORDERS");
 				GridView view = (GridView)m.GetFormByHandle(db.Form).Grid.MainView;
+				string banded = Export(db, ExportType.Text);
 				m.LocateRow(db.Form, new object[] { 2L });
 				Assert.Equal("2;Office licences;480\r\n", Export(db, ExportType.Text, "ID,NAME,AMOUNT", false, false, false));
-				Assert.Equal("2|Office licences|480.00\r\n", Export(db, ExportType.Text, "ID,NAME,AMOUNT", false, false, true, "|"));
+				Assert.Equal("Office licences|480.00\r\n", Export(db, ExportType.Text, "NAME,AMOUNT", false, false, true, "|"));
 				Assert.Equal("0:Number:2|1:String:Office licences|2:Number:480", Export(db, ExportType.Xml, "ID,NAME,AMOUNT", false, false, false));
 				Assert.Equal("", m.GetHideColumns(db.Form));
 				Assert.Equal("F2", view.Columns["AMOUNT"].DisplayFormat.FormatString);
 				Assert.True(((DevExpress.XtraGrid.Views.BandedGrid.BandedGridView)view).Bands.Cast<DevExpress.XtraGrid.Views.BandedGrid.GridBand>().All(b => b.Visible));
+				Assert.Equal(banded, Export(db, ExportType.Text));
 
 				m.SetMainView(db.Form, GridType.Card);
+				string all = Export(db, ExportType.Text);
 				string card = Export(db, ExportType.Text, "NAME,AMOUNT");
 				Assert.StartsWith("Name;Amount\r\nLaptops;1250.50\r\n", card);
 				Assert.Equal(7, card.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).Length);
 				Assert.Equal("0:String:Office licences", Export(db, ExportType.Xml, "NAME", false).Split('\n')[1]);
+				Assert.Equal(all, Export(db, ExportType.Text));
 				string error;
 				Assert.False(m.ExportTo(db.Form, (ExportType)99, "", Path.GetTempFileName(), null, true, true, true, out error));
 			}

@@ -57,7 +57,8 @@ namespace ZenneVan.Tests
 			using(TestDatabase db = new TestDatabase())
 			{
 				Manager m = db.Load("ORDERS");
-				GridControl grid = m.GetFormByHandle(db.Form).Grid;
+				// The grid of a second form has its tooltips as well.
+				GridControl grid = m.GetFormByHandle(db.AddForm(GridType.Banded)).Grid;
 				grid.Size = new Size(800, 400);
 				string text = null;
 				grid.ToolTipController.GetActiveObjectInfo += (s, e) => text = e.Info == null ? null : e.Info.Text;
@@ -119,10 +120,14 @@ namespace ZenneVan.Tests
 				Manager m = db.Load("ORDERS");
 				m.EnableEdit(db.Form, true);
 				m.SetCurrentRowFieldValue(db.Form, "NAME", "Notebooks");
+				// Leaving the edited row saves it and focuses the row asked for.
+				Assert.True(m.LocateRow(db.Form, new object[] { 2L }));
+				object value = null;
+				m.GetCurrentRowFieldValue(db.Form, "ID", ref value);
+				Assert.Equal(2L, value);
+				// Only the edited cell is logged, not the TAGBOX values joined while loading.
+				Assert.Equal("NAME|Laptops|Notebooks", db.Scalar("SELECT group_concat(FieldName || '|' || OldValue || '|' || NewValue) FROM [$$HistoryOfValues] WHERE Action = 'MODIFIED'"));
 				string error;
-				Assert.True(m.SaveRecord(db.Form, false, out error));
-				Assert.Equal("Laptops|Notebooks", db.Scalar("SELECT OldValue || '|' || NewValue FROM [$$HistoryOfValues] WHERE Action = 'MODIFIED' AND FieldName = 'NAME'"));
-				m.LocateRow(db.Form, new object[] { 2L });
 				m.DeleteSelectedRows(db.Form);
 				Assert.True(m.SaveRecord(db.Form, true, out error));
 				Assert.Equal(0L, db.Scalar("SELECT COUNT(*) FROM ORDERS WHERE ID = 2"));

@@ -60,6 +60,17 @@ namespace ZenneVan.Tests
 			return Manager;
 		}
 
+		// A further form on the loaded data, showing the given view.
+		public long AddForm(GridType a_Type)
+		{
+			long form = Manager.CreateForm();
+			Manager.CreateView(form, a_Type);
+			Manager.SetupView(form, a_Type);
+			Manager.SetMainView(form, a_Type);
+			Manager.ConnectDataSource(form, true);
+			return form;
+		}
+
 		public void Dispose()
 		{
 			Manager.Clear();

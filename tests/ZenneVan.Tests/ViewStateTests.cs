@@ -114,9 +114,12 @@ namespace ZenneVan.Tests
 			{
 				Manager m = db.Load("ORDERS");
 				GridView view = Grid(db);
-				int width = view.Columns["NOTES"].Width;
-				m.ApplayBestFit(db.Form, 100);
-				Assert.NotEqual(width, view.Columns["NOTES"].Width);
+				int width = view.Columns["NAME"].Width;
+				m.ApplayBestFit(db.Form, 77);
+				Assert.NotEqual(width, view.Columns["NAME"].Width);
+				Assert.Equal(77, view.Columns["NOTES"].Width);
+				m.ApplayBestFit(db.Form, 333);
+				Assert.Equal(333, view.Columns["NOTES"].Width);
 				m.SetShowGroupingPanel(false);
 				Assert.False(view.OptionsView.ShowGroupPanel);
 				m.ColumnsCustomization(db.Form);

@@ -254,7 +254,7 @@ namespace DevExpress.XtraGrid.Views.Base
 			List<GridColumn> list = new List<GridColumn>();
 			foreach(GridColumn col in Columns)
 				if(col.Visible && col.GroupIndex < 0) list.Add(col);
-			list.Sort((a, b) => a.VisibleIndex.CompareTo(b.VisibleIndex));
+			list.Sort((a, b) => a.VisibleOrder.CompareTo(b.VisibleOrder));
 			return list;
 		}
 
@@ -533,6 +533,8 @@ namespace DevExpress.XtraGrid.Views.Base
 				if(m_FocusedHandle == value) return;
 				int prev = m_FocusedHandle;
 				if(prev != GridControl.InvalidRowHandle && !UpdateCurrentRow()) return;
+				// The post may change the rows: they are rebuilt before the row asked for is focused.
+				EnsureData();
 				m_FocusedHandle = value;
 				m_FocusedRow = GetDataRow(value);
 				if(!OptionsSelection.MultiSelect || m_SelectedRows.Count + m_SelectedGroups.Count <= 1)

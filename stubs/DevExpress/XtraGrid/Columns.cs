@@ -73,7 +73,7 @@ namespace DevExpress.XtraGrid.Columns
 		public FormatInfo DisplayFormat { get; } = new FormatInfo();
 		public GridColumnSummaryItem SummaryItem { get; } = new GridColumnSummaryItem();
 		public ColumnView View { get; internal set; }
-		internal int VisibleIndex = -1;
+		internal int VisibleOrder = -1;
 		internal int SortIndex;
 
 		public bool Visible
@@ -83,7 +83,27 @@ namespace DevExpress.XtraGrid.Columns
 			{
 				if(m_Visible == value) return;
 				m_Visible = value;
-				VisibleIndex = value && View != null ? View.NextVisibleIndex() : -1;
+				VisibleOrder = value && View != null ? View.NextVisibleIndex() : -1;
+				Changed(false);
+			}
+		}
+
+		// The place among the view's shown columns; -1 when hidden. Setting it shows the column there.
+		public int VisibleIndex
+		{
+			get { return View == null ? -1 : View.VisibleColumnList().IndexOf(this); }
+			set
+			{
+				if(value < 0 || View == null)
+				{
+					Visible = value >= 0;
+					return;
+				}
+				List<GridColumn> list = View.VisibleColumnList();
+				list.Remove(this);
+				list.Insert(Math.Min(value, list.Count), this);
+				m_Visible = true;
+				foreach(GridColumn col in list) col.VisibleOrder = View.NextVisibleIndex();
 				Changed(false);
 			}
 		}
@@ -182,7 +202,7 @@ namespace DevExpress.XtraGrid.Columns
 			if(m_List.Contains(a_Column)) return;
 			m_List.Add(a_Column);
 			a_Column.View = m_View;
-			if(a_Column.Visible) a_Column.VisibleIndex = m_View.NextVisibleIndex();
+			if(a_Column.Visible) a_Column.VisibleOrder = m_View.NextVisibleIndex();
 			m_View.ColumnChanged(true);
 		}
 

@@ -26,7 +26,7 @@ namespace DevExpress.XtraGrid.Views.Base
 			XElement columns = Property("Columns", null);
 			foreach(GridColumn col in Columns)
 				columns.Add(Property("Item", new object[] {
-					Property("FieldName", col.FieldName), Property("Visible", col.Visible), Property("VisibleIndex", col.VisibleIndex),
+					Property("FieldName", col.FieldName), Property("Visible", col.Visible), Property("VisibleIndex", col.VisibleOrder),
 					Property("Width", col.Width), Property("SortOrder", col.SortOrder), Property("SortIndex", col.SortIndex),
 					Property("GroupIndex", col.GroupIndex) }));
 			root.Add(columns);
@@ -87,12 +87,12 @@ namespace DevExpress.XtraGrid.Views.Base
 				GridColumn col = v.ContainsKey("FieldName") ? Columns[v["FieldName"]] : null;
 				if(col == null) continue;
 				col.Visible = bool.Parse(v["Visible"]);
-				col.VisibleIndex = int.Parse(v["VisibleIndex"]);
+				col.VisibleOrder = int.Parse(v["VisibleIndex"]);
 				col.Width = int.Parse(v["Width"]);
 				col.SortOrder = (ColumnSortOrder)Enum.Parse(typeof(ColumnSortOrder), v["SortOrder"]);
 				col.SortIndex = int.Parse(v["SortIndex"]);
 				col.GroupIndex = int.Parse(v["GroupIndex"]);
-				m_VisibleCounter = Math.Max(m_VisibleCounter, col.VisibleIndex);
+				m_VisibleCounter = Math.Max(m_VisibleCounter, col.VisibleOrder);
 				m_SortCounter = Math.Max(m_SortCounter, col.SortIndex);
 			}
 		}
