@@ -88,20 +88,15 @@ namespace DevExpress.XtraGrid.Columns
 			}
 		}
 
-		// The place among the view's shown columns; -1 when hidden. Setting it shows the column there.
+		// The place among the view's shown columns, -1 when hidden; setting it shows the column there.
 		public int VisibleIndex
 		{
-			get { return View == null ? -1 : View.VisibleColumnList().IndexOf(this); }
+			get { return View.VisibleColumnList().IndexOf(this); }
 			set
 			{
-				if(value < 0 || View == null)
-				{
-					Visible = value >= 0;
-					return;
-				}
 				List<GridColumn> list = View.VisibleColumnList();
 				list.Remove(this);
-				list.Insert(Math.Min(value, list.Count), this);
+				list.Insert(value, this);
 				m_Visible = true;
 				foreach(GridColumn col in list) col.VisibleOrder = View.NextVisibleIndex();
 				Changed(false);
