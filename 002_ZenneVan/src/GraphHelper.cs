@@ -113,9 +113,8 @@ public partial class GraphHelper : Form
         MemoryStream stream = new MemoryStream();
         this.mainChartControl.SaveToStream(stream);
 
-        // GetBuffer returns the whole underlying array, which can be longer than the written data,
-        // so the string may carry trailing zero characters.
-        String xmlSerie = System.Text.Encoding.UTF8.GetString(stream.GetBuffer());
+        // ToArray gives the written data only, so no trailing zero characters are stored.
+        String xmlSerie = System.Text.Encoding.UTF8.GetString(stream.ToArray());
         // Drops anything before the first '<', such as a byte-order mark decoded from the stream;
         // if no '<' is present, IndexOf returns -1 and Substring throws.
         xmlSerie = xmlSerie.Substring(xmlSerie.IndexOf('<'));

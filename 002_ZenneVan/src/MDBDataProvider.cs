@@ -189,6 +189,7 @@ namespace ZenneVan
         {
             dataAdapter.SelectCommand = new OleDbCommand();
             string columns = "";
+            m_HiddenColumns = "";
 
             // Scorro tutte le colonne (anche le nascoste)
             foreach (IMDBColumnVisualGroup visualGroup in mdbClass.Table.MetaProperties.ColumnVisualGroupArray)
@@ -206,14 +207,12 @@ namespace ZenneVan
                             }
                         }
 
-                        if (!isKeyColumn && mdbCol.MetaProperties.VisualizationType != "TAGBOX")
-                            continue;
-
-                        // m_HiddenColumns is never reset here, so each call appends the same names
-                        // again, and LoadData calls this again after LoadStructure.
-                        if (m_HiddenColumns.Length != 0)
-                            m_HiddenColumns += ",";
-                        m_HiddenColumns += mdbCol.Name;
+                        if (isKeyColumn || mdbCol.MetaProperties.VisualizationType == "TAGBOX")
+                        {
+                            if (m_HiddenColumns.Length != 0)
+                                m_HiddenColumns += ",";
+                            m_HiddenColumns += mdbCol.Name;
+                        }
                     }
 
                     if (columns.Length > 0)
@@ -612,7 +611,7 @@ namespace ZenneVan
                         // Dalla tabella del multiselect prelevo ToKeys e la inserisco nel datarow della classtable
                         // sovrascrivendo la colonna del multiselect --> questa colonna aveva per ora solo la prima option selezionata
                         // ora contiene la stringa delle option separate da ';'
-                        string searchFilter = $"FromKey = '{classFromKey}' AND NomeCampo = '{multiSelectField}'";
+                        string searchFilter = $"FromKey = '{classFromKey.Replace("'", "''")}' AND NomeCampo = '{multiSelectField}'";
                         DataRow[] multiSelectResult;
                         multiSelectResult = multiSelectTable.Select(searchFilter);
                         if (multiSelectResult != null && multiSelectResult.Length > 0)
@@ -653,6 +652,10 @@ namespace ZenneVan
 
         private void CreateTables()
         {
+            classDataSet.Tables.Clear();
+            multiSelectDataSet.Tables.Clear();
+            lookupDataSet.Tables.Clear();
+
             // Creo la tabella con le colonne
             DataTable classTable = new DataTable(mdbClass.Table.Name);
             classTable.RowChanging += new DataRowChangeEventHandler(classDataTable_RowChanging);
@@ -1024,6 +1027,7 @@ namespace ZenneVan
         {
             view.Columns.Clear();
             view.Bands.Clear();
+            view.GroupSummary.Clear();
         }
 
         void DeleteColumnsCardView(CardView view)
@@ -1082,12 +1086,13 @@ namespace ZenneVan
 #pragma warning disable CA2100
                 OleDbDataReader myReader = new OleDbCommand
                     ("select * from [$$ZenneVanFilters] WHERE 1=0 ", connection).ExecuteReader();
+                myReader.Close();
 #pragma warning restore CA2100
             }
             catch (OleDbException)
             {
                 OleDbCommand myCommand = new OleDbCommand
-                    ("create table [$$ZenneVanFilters] (Filter char(50), DataSource char(50), FieldName char(50))", connection);
+                    ("create table [$$ZenneVanFilters] (Filter varchar(255), DataSource varchar(255), FieldName varchar(255))", connection);
                 myCommand.ExecuteNonQuery(); 
             }
             catch (Exception e)
@@ -1191,7 +1196,7 @@ namespace ZenneVan
                 int begin = value.IndexOf("<property name=\"ActiveFilterString\"");
                 if (begin == -1)
                     begin = end;
-                newValue = value.Substring(start, begin - start) + (block == null ? "" : block.ToString()) + value.Substring(end - start);
+                newValue = value.Substring(start, begin - start) + (block == null ? "" : block.ToString()) + value.Substring(end);
             }
             catch (Exception e)
             {
@@ -1212,10 +1217,12 @@ namespace ZenneVan
                     ("select Filter from [$$ZenneVanFilters] WHERE (DataSource = ? and FieldName = ?) ", connection);
                 myCommand.Parameters.AddWithValue("@dataSource", mdbClass.Code ?? "");
                 myCommand.Parameters.AddWithValue("@fieldName", a_Column ?? "");
-                OleDbDataReader myReader = myCommand.ExecuteReader();
-                while (myReader.Read())
+                using (OleDbDataReader myReader = myCommand.ExecuteReader())
                 {
-                    return myReader.GetString(0);
+                    while (myReader.Read())
+                    {
+                        return myReader.GetString(0);
+                    }
                 }
             }
             catch (OleDbException e)
@@ -1623,7 +1630,7 @@ namespace ZenneVan
                     repText.Mask.MaskType = MaskType.Numeric;
                     // The edit mask uses the same precision as the display format, so the typed
                     // value and the shown value agree.
-                    repText.Mask.EditMask = string.Format("G{0}", GetPrecision(mdbCol));
+                    repText.Mask.EditMask = string.Format("F{0}", GetPrecision(mdbCol));
                 }
                 else
                 {

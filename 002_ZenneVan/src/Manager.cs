@@ -490,8 +490,7 @@ namespace ZenneVan
 							exportLink = viewCardExportLink;
 						}
 						// If the main view is neither banded nor card, exportLink stays null and
-						// this call throws. The catch below shows the error and the method still
-						// returns true.
+						// this call throws. The catch below shows the error and returns false.
 						System.Windows.Forms.Application.CurrentCulture = new System.Globalization.CultureInfo("en-US", false);
 						exportLink.ExportTo(true);
 						break;
@@ -545,6 +544,8 @@ namespace ZenneVan
 			catch(Exception ex)
 			{
 				MessageBox.Show("Errore durante l'esportazione: " + ex.Message);
+				error = ex.Message;
+				return false;
 			}
 			finally
 			{
@@ -574,7 +575,6 @@ namespace ZenneVan
 				}
 			}
 
-			// True is returned even when the export threw; the failure is only shown to the user.
 			return true;
 		}
 
@@ -1619,7 +1619,7 @@ namespace ZenneVan
 				view.SaveLayoutToStream(stream);
 
 				// Load the file into a string
-				newxml = new System.Text.ASCIIEncoding().GetString(stream.GetBuffer());
+				newxml = new System.Text.ASCIIEncoding().GetString(stream.ToArray());
 				newxml = dataProvider.LoadStyleTable(table, newxml, out err);
 
 				if (err == "")
@@ -1643,7 +1643,7 @@ namespace ZenneVan
 			view.SaveLayoutToStream(stream);
 
 			// Load the file into a string
-			xml = new System.Text.ASCIIEncoding().GetString(stream.GetBuffer());
+			xml = new System.Text.ASCIIEncoding().GetString(stream.ToArray());
 			dataProvider.CheckCreateStyleTable(table, out err);
 			dataProvider.SaveStyleTable(table, xml, out err);
 		}
@@ -1657,7 +1657,7 @@ namespace ZenneVan
 			view.SaveLayoutToStream(stream);
 
 			// Load the file into a string
-			xml = new System.Text.ASCIIEncoding().GetString(stream.GetBuffer());
+			xml = new System.Text.ASCIIEncoding().GetString(stream.ToArray());
 
 			mjbegin = xml.IndexOf("<");
 			mjend = xml.IndexOf("<property name=\"MRUFilters\"");
@@ -1670,9 +1670,7 @@ namespace ZenneVan
 			// its place. If either marker is missing, IndexOf gives -1 and Substring throws.
 			str = xml.Substring(mjbegin, mjend-mjbegin);
 			str = str + "<property name=\"ActiveFilterString\"/>";
-			// The tail starts at index nextend minus mjbegin, not at nextend, so it lines up with
-			// GroupSummarySortInfoState only when the layout text starts with "<" (mjbegin is 0).
-			str = str + xml.Substring(nextend-mjbegin);
+			str = str + xml.Substring(nextend);
 
 			// Load in Memory the file
 			stream = new MemoryStream(Encoding.ASCII.GetBytes(str));

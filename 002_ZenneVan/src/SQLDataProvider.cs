@@ -161,6 +161,7 @@ namespace ZenneVan
 
 		private void CreateTable()
 		{
+			m_DataSet.Tables.Clear();
 			m_DataSet.Tables.Add(new DataTable(m_TableName));
 		}
 
@@ -356,6 +357,7 @@ namespace ZenneVan
 		{
 			view.Columns.Clear();
 			view.Bands.Clear();
+			view.GroupSummary.Clear();
 		}
 
 		private void DeleteColumnsCardView(CardView view)
@@ -381,12 +383,12 @@ namespace ZenneVan
 				// A query that returns no rows serves as an existence probe; an OleDbException is
 				// taken to mean the table is absent, and the table is created.
 				new OleDbCommand("select * from [$$ZenneVanFilters] WHERE 1=0 ", m_Connection).
-						ExecuteReader();
+						ExecuteReader().Close();
 			}
 			catch (OleDbException)
 			{
 				new OleDbCommand("create table [$$ZenneVanFilters] " +
-							     "(Filter char(50), DataSource char(50), FieldName char(50))", m_Connection).
+							     "(Filter varchar(255), DataSource varchar(255), FieldName varchar(255))", m_Connection).
 							ExecuteNonQuery();
 			}
 			catch (Exception ex)
@@ -402,7 +404,7 @@ namespace ZenneVan
 			try
 			{
 				new OleDbCommand("select * from [$$GraphList] WHERE 1=0 ", m_Connection).
-						ExecuteReader();
+						ExecuteReader().Close();
 			}
 			catch (OleDbException)
 			{
@@ -511,14 +513,14 @@ namespace ZenneVan
 					inizio = value.IndexOf("<property name=\"GroupSummarySortInfoState\"");
 					nuovaStringa = value.Substring(inizioPropr, inizio - inizioPropr);
 					nuovaStringa += source;
-					nuovaStringa += value.Substring(inizio - inizioPropr);
+					nuovaStringa += value.Substring(inizio);
 				}
 				else
 				{
 					int fine = value.IndexOf("<property name=\"GroupSummarySortInfoState\"");
 					nuovaStringa = value.Substring(inizioPropr, inizio - inizioPropr);
 					nuovaStringa += source;
-					nuovaStringa += value.Substring(fine - inizioPropr);
+					nuovaStringa += value.Substring(fine);
 				}
 			}
 			catch (Exception ex)
@@ -541,10 +543,12 @@ namespace ZenneVan
 						m_Connection);
 				cmd.Parameters.AddWithValue("@dataSource", m_ExpressionSql);
 				cmd.Parameters.AddWithValue("@fieldName", a_Column);
-				OleDbDataReader dataReader = cmd.ExecuteReader();
-				if (dataReader.Read())
+				using (OleDbDataReader dataReader = cmd.ExecuteReader())
 				{
-					return dataReader.GetString(0);
+					if (dataReader.Read())
+					{
+						return dataReader.GetString(0);
+					}
 				}
 			}
 			catch (OleDbException ex)

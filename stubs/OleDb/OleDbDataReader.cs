@@ -6,7 +6,7 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-	public sealed class OleDbDataReader
+	public sealed class OleDbDataReader : IDisposable
 	{
 		private SqliteDataReader m_Reader;
 
@@ -60,6 +60,11 @@ namespace System.Data.OleDb
 		public void Close()
 		{
 			m_Reader.Close();
+		}
+
+		public void Dispose()
+		{
+			Close();
 		}
 	}
 }

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using DevExpress.Utils.Menu;
 using DevExpress.XtraCharts;
@@ -95,30 +93,52 @@ namespace ZenneVan.Tests
 			}
 		}
 
-		// A chart's series, written as GraphHelper.SaveSeries does (the whole stream buffer, zero
-		// padding included), come back from the table the same.
+		static string[] Describe(ChartControl a_Chart)
+		{
+			return a_Chart.Series.Select(s => s.Name + "/" + s.ViewType + "/" + s.ArgumentDataMember + "/" + s.ValueDataMember).ToArray();
+		}
+
+		static T Field<T>(GraphHelper a_Helper, string a_Name)
+		{
+			return (T)typeof(GraphHelper).GetField(a_Name, Inner).GetValue(a_Helper);
+		}
+
+		static void Click(GraphHelper a_Helper, string a_Button)
+		{
+			TestDatabase.AnswerYes(() => Field<ToolStripButton>(a_Helper, a_Button).PerformClick());
+		}
+
+		// A chart saved from GraphHelper is stored as its XML alone and loads back the same series;
+		// a copy saved under another chart's name overwrites that chart only.
 		[Theory]
 		[InlineData("ORDERS")]
 		[InlineData(OrdersSql)]
-		public void SavedChart_LoadsTheSameSeries(string a_Source)
+		public void GraphHelper_SavesAndLoadsTheSameSeries_CopyOverwritesOnlyTheTarget(string a_Source)
 		{
 			using(TestDatabase db = new TestDatabase())
 			{
 				Manager manager = Load(db, a_Source);
-				ChartControl chart = new ChartControl();
-				chart.Series.Add(new Series("Amounts", ViewType.Bar) { ArgumentDataMember = "NAME", ValueDataMember = "AMOUNT" });
-				chart.Series.Add(new Series("Numbers", ViewType.Line) { ArgumentDataMember = "NAME", ValueDataMember = "ID" });
-				MemoryStream stream = new MemoryStream();
-				chart.SaveToStream(stream);
-				string xml = Encoding.UTF8.GetString(stream.GetBuffer());
-				Assert.Contains('\0', xml);
+				manager.SaveGraph("Other", "<Chart />");
+				using(GraphHelper helper = new GraphHelper(manager))
+				{
+					helper.setDataTable((DataTable)manager.GetFormByHandle(db.Form).Grid.DataSource);
+					helper.Show();
+					Click(helper, "NewButton");
+					Field<ToolStripTextBox>(helper, "NewGraphNameText").Text = "Orders chart";
+					helper.mainChartControl.Series.Add(new Series("Amounts", ViewType.Bar) { ArgumentDataMember = "NAME", ValueDataMember = "AMOUNT" });
+					helper.mainChartControl.Series.Add(new Series("Numbers", ViewType.Line) { ArgumentDataMember = "NAME", ValueDataMember = "ID" });
+					string[] series = Describe(helper.mainChartControl);
+					Click(helper, "SaveButton");
+					string xml = manager.GetGraphXML("Orders chart");
+					Assert.Equal(0L, db.Scalar("SELECT instr(CAST(XML AS BLOB), x'00') FROM [$$GraphList] WHERE ShortDescription = 'Orders chart'"));
+					Assert.Equal(series, Describe(helper.mainChartControl));
 
-				manager.SaveGraph("Orders chart", xml.Substring(xml.IndexOf('<')));
-				ChartControl loaded = new ChartControl();
-				loaded.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(manager.GetGraphXML("Orders chart"))));
-
-				Func<ChartControl, string[]> describe = c => c.Series.Select(s => s.Name + "/" + s.ViewType + "/" + s.ArgumentDataMember + "/" + s.ValueDataMember).ToArray();
-				Assert.Equal(describe(chart), describe(loaded));
+					Click(helper, "EditFromThisButton");
+					Field<ToolStripTextBox>(helper, "NewGraphNameText").Text = "Other";
+					Click(helper, "SaveButton");
+					Assert.Equal(new[] { "Orders chart", "Other" }, manager.GetGraphDescriptionList().OrderBy(d => d));
+					Assert.Equal(xml, manager.GetGraphXML("Other"));
+				}
 			}
 		}
 

@@ -91,6 +91,10 @@ namespace ZenneVan.Tests
 				Assert.Equal(all, Export(db, ExportType.Text));
 				string error;
 				Assert.False(m.ExportTo(db.Form, (ExportType)99, "", Path.GetTempFileName(), null, true, true, true, out error));
+				// A file that cannot be written: the export fails, with its message, the view put back.
+				TestDatabase.AnswerYes(() => Assert.False(m.ExportTo(db.Form, ExportType.Text, "NAME", "/nonexistent/orders.txt", null, true, true, true, out error)));
+				Assert.Contains("orders.txt", error);
+				Assert.Equal(all, Export(db, ExportType.Text));
 			}
 		}
 

@@ -120,6 +120,8 @@ namespace ZenneVan.Tests
 				Type(view, "CUSTOMER", 2);
 				manager.SaveFilters(db.Form);
 				manager.SaveFilters(db.Form);
+				// The stored filters are read with the reader closed: another connection can write.
+				db.Execute("UPDATE ORDERS SET AMOUNT = 90 WHERE ID = 6");
 				Assert.Equal("NAME=[NAME] Like 'S%';CUSTOMER=[CUSTOMER] = 2;", db.Scalar(
 					"select group_concat(FieldName || '=' || Filter || ';', '') from [$$ZenneVanFilters] where DataSource = 'ORDERS'"));
 				Type(view, "NAME", "O");
@@ -170,9 +172,9 @@ namespace ZenneVan.Tests
 			}
 		}
 
-		// A layout that does not fill the stream's buffer leaves zero characters after the XML.
+		// The long layout of an SQL expression with many columns is saved, reloaded and erased whole.
 		[Fact]
-		public void FilterHistory_SqlExpressionWithLongLayout_ReloadsDespiteZeroTail()
+		public void FilterHistory_SqlExpressionWithLongLayout_ReloadsAndErases()
 		{
 			using(TestDatabase db = new TestDatabase())
 			{

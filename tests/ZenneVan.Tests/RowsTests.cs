@@ -83,6 +83,15 @@ namespace ZenneVan.Tests
 				string error;
 				Assert.True(db.Manager.RefreshLookupTable("CATEGORY", out error));
 				Assert.Equal("Devices", view.GetRowCellDisplayText(0, view.Columns["CATEGORY"]));
+
+				// The TAGBOX values of a row whose text key holds an apostrophe.
+				db.Execute("CREATE TABLE PARTS (CODE VARCHAR(10) NOT NULL PRIMARY KEY, TAGS VARCHAR(100)); INSERT INTO PARTS VALUES ('O''RING', 'GIFT');" +
+					"INSERT INTO [$$MDBClasses] (Code, TableName) VALUES ('PARTS', 'PARTS'); INSERT INTO [$$MDBVisualGroups] (TableName, Name) VALUES ('PARTS', 'Part');" +
+					"INSERT INTO [$$MDBColumns] (TableName, ColumnName, VisualGroup, Position, DataType, Length, VisualizationType, LookupQuery, LookupTable) VALUES" +
+					" ('PARTS', 'CODE', 'Part', 1, 'Text', 10, '', NULL, NULL), ('PARTS', 'TAGS', 'Part', 2, 'Text', 100, 'TAGBOX', 'SELECT CODICE, DESCRIZIONE FROM TAGS', 'TAGS');" +
+					"INSERT INTO [$$MultiSelect] (NomeTabella, NomeCampo, FromKey, ToKey) VALUES ('PARTS', 'TAGS', 'O''RING', 'GIFT'), ('PARTS', 'TAGS', 'O''RING', 'URG');");
+				db.Load("PARTS");
+				Assert.Equal("Gift wrap; Urgent", MainView(db).GetRowCellDisplayText(0, MainView(db).Columns["TAGS"]));
 			}
 		}
 
@@ -117,6 +126,8 @@ namespace ZenneVan.Tests
 		{
 			using(TestDatabase db = new TestDatabase())
 			{
+				// A column hidden by the metadata is read as well, so its row can be saved.
+				db.Execute("UPDATE [$$MDBColumns] SET Visible = 0 WHERE ColumnName = 'NOTES'");
 				Manager m = db.Load("ORDERS");
 				m.EnableEdit(db.Form, true);
 				m.SetCurrentRowFieldValue(db.Form, "NAME", "Notebooks");
@@ -127,6 +138,7 @@ namespace ZenneVan.Tests
 				Assert.Equal(2L, value);
 				// Only the edited cell is logged, not the TAGBOX values joined while loading.
 				Assert.Equal("NAME|Laptops|Notebooks", db.Scalar("SELECT group_concat(FieldName || '|' || OldValue || '|' || NewValue) FROM [$$HistoryOfValues] WHERE Action = 'MODIFIED'"));
+				Assert.Equal("Two units, delivery by courier", db.Scalar("SELECT NOTES FROM ORDERS WHERE ID = 1"));
 				string error;
 				m.DeleteSelectedRows(db.Form);
 				Assert.True(m.SaveRecord(db.Form, true, out error));

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Mono.Data.Sqlite;
 using ZenneVan;
 
@@ -69,6 +71,17 @@ namespace ZenneVan.Tests
 			Manager.SetMainView(form, a_Type);
 			Manager.ConnectDataSource(form, true);
 			return form;
+		}
+
+		// Runs a_Action, answering Yes to each message box that it shows.
+		public static void AnswerYes(Action a_Action)
+		{
+			using(Timer timer = new Timer { Interval = 50 })
+			{
+				timer.Tick += (s, e) => { foreach(Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList()) f.DialogResult = DialogResult.Yes; };
+				timer.Start();
+				a_Action();
+			}
 		}
 
 		public void Dispose()
