@@ -86,7 +86,7 @@ namespace ZenneVan {
 
   List<string> LoadGraphDescriptionList(out string errorMessage);
 
-  void getGraphXlm(string a_description, out string xml, out string errorMessage);
+  void getGraphXml(string a_description, out string xml, out string errorMessage);
 
   /// <summary>
   /// The CheckCreate methods make sure their storage table exists before it is read or written.

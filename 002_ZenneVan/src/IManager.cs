@@ -55,7 +55,7 @@ namespace ZenneVan
     void SetHideColumns(long formHandle, string hideColumns);
 
     string GetHideBands(long formHandle);
-    void SetHideBands(long formHandle, string hideGroups);
+    void SetHideBands(long formHandle, string hideBands);
 
     string GetSortData(long formHandle);
     void SetSortData(long formHandle, string sortData);

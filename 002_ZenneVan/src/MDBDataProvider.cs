@@ -1391,7 +1391,7 @@ namespace ZenneVan
             return result;
         }
 
-        public void getGraphXlm(string a_description, out string xml, out string errorMessage)
+        public void getGraphXml(string a_description, out string xml, out string errorMessage)
         {
             errorMessage = "";
             xml = "";

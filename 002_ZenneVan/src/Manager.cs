@@ -1238,8 +1238,7 @@ namespace ZenneVan
 
           if (hitInfo.InRowCell && hitInfo.InDataRow)
           {
-            string tooltip = string.Empty;
-            tooltip = dataProvider.ParseTooltipFields(gridView.GetDataRow(hitInfo.RowHandle));
+            string tooltip = dataProvider.ParseTooltipFields(gridView.GetDataRow(hitInfo.RowHandle));
 
             if (string.IsNullOrEmpty(tooltip))
             {
@@ -1248,8 +1247,8 @@ namespace ZenneVan
 
 						// The id joins row handle and column, so the tooltip refreshes when the
 						// pointer moves to another cell.
-						string id2 = hitInfo.RowHandle.ToString() + " - " + hitInfo.Column;
-						e.Info = new DevExpress.Utils.ToolTipControlInfo(id2, tooltip);
+						string tooltipId = hitInfo.RowHandle.ToString() + " - " + hitInfo.Column;
+						e.Info = new DevExpress.Utils.ToolTipControlInfo(tooltipId, tooltip);
 					}
       }
 		}
@@ -1307,10 +1306,9 @@ namespace ZenneVan
 
             LoadData(out err);
 
-            GraphHelper iW = new GraphHelper(this);
-			iW.setDataTable(dataProvider.GetDataTable());
-			string tableName = dataProvider.GetTableName();
-			iW.ShowDialog();
+            GraphHelper graphHelper = new GraphHelper(this);
+			graphHelper.setDataTable(dataProvider.GetDataTable());
+			graphHelper.ShowDialog();
 
 			//Restore condition
 			dataProvider.SetFilterSql(default_where);
@@ -1688,7 +1686,7 @@ namespace ZenneVan
 		public string GetGraphXML(string description)
 		{
 			string err, xml;
-			dataProvider.getGraphXlm(description, out xml, out err);
+			dataProvider.getGraphXml(description, out xml, out err);
 			return xml;
 		}
 		public void SaveGraph(string description, string xml)
@@ -1713,10 +1711,8 @@ namespace ZenneVan
 		}
 		public List<string> GetGraphDescriptionList()
 		{
-			List<string> aTableList = new List<string>();
 			string err;
-			aTableList = dataProvider.LoadGraphDescriptionList(out err);
-			return aTableList;
+			return dataProvider.LoadGraphDescriptionList(out err);
 		}
 		#endregion
 		#region Accessory

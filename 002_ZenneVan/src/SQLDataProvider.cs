@@ -452,7 +452,7 @@ namespace ZenneVan
 			errorMessage = "";
 			try
 			{
-				string grandi;
+				string blocco;
 				OleDbCommand cmd = new OleDbCommand();
 
 				// si cancellano dati prima di salvare i nuovi
@@ -463,18 +463,18 @@ namespace ZenneVan
 				// Only the layout XML from the ActiveFilterString property up to the character
 				// before GroupSummarySortInfoState is stored. Earlier rows are deleted first, so
 				// the table holds at most one block.
-				int id = value.IndexOf("<property name=\"ActiveFilterString\"");
+				int inizio = value.IndexOf("<property name=\"ActiveFilterString\"");
 
-				if (id != -1)
+				if (inizio != -1)
 				{
 					int fine = value.IndexOf("<property name=\"GroupSummarySortInfoState\"");
-					grandi = value.Substring(id, fine - id - 1);
+					blocco = value.Substring(inizio, fine - inizio - 1);
 
 					OleDbCommand cmdINSERT = new OleDbCommand();
 					cmdINSERT.Connection = m_Connection;
 					cmdINSERT.CommandText = "INSERT INTO " + tblName + " (Blocco) VALUES (?)";
 					OleDbParameter prmINSERT = cmdINSERT.CreateParameter();
-					prmINSERT.Value = grandi;
+					prmINSERT.Value = blocco;
 					cmdINSERT.Parameters.Add(prmINSERT);
 					cmdINSERT.ExecuteNonQuery();
 				}
@@ -746,7 +746,7 @@ namespace ZenneVan
 			return listaGrafici;
 		}
 
-		public void getGraphXlm(string a_description,out string xml, out string errorMessage)
+		public void getGraphXml(string a_description,out string xml, out string errorMessage)
 		{
 			errorMessage = "";		
 			xml = "";
