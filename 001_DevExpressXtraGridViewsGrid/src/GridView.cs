@@ -22,9 +22,9 @@ namespace DevExpress.XtraGrid.Views.Grid {
 		ColumnFilterInfo CreateFilterRowInfo(GridColumn column, object _value) {
 			string s = _value == null ? null : _value.ToString();
 			if(_value == null || s == string.Empty) return ColumnFilterInfo.Empty;
-			// The editor is looked up under the fixed handle -999997, so the condition follows the
+			// The editor is looked up under the filter row's handle, so the condition follows the
 			// editor kind that is used to show the filter-row cell.
-			RepositoryItem ri = GetRowCellRepositoryItem(-999997, column) as RepositoryItem;
+			RepositoryItem ri = GetRowCellRepositoryItem(GridControl.AutoFilterRowHandle, column) as RepositoryItem;
 			AutoFilterCondition acond = column.OptionsFilter.AutoFilterCondition;
 			// Default means Like. With Like, typing "ab" matches values that begin with "ab",
 			// because "%" is appended below.

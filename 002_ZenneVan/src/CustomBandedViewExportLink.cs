@@ -145,16 +145,16 @@ namespace ZenneVan
                     {
                         for (int j = 0; j < info.ColumnInfos[i].Count; j++)
                         {
-                            fProvider.SetCellStyleAndUnion(info.Col + info.ColumnInfos[i][j].Col, newRow, info.ColumnInfos[i][j].UnionWidth, info.ColumnInfos[i][j].Column.RowCount, this.GetDataRowCellStyle(handle, (GridColumn)info.ColumnInfos[i][j].Column));
+                            fProvider.SetCellStyleAndUnion(info.Col + info.ColumnInfos[i][j].Col, newRow, info.ColumnInfos[i][j].UnionWidth, info.ColumnInfos[i][j].Column.RowCount, this.GetDataRowCellStyle(handle, info.ColumnInfos[i][j].Column));
                             if (ExportCellsAsDisplayText)
                             {
-                                fProvider.SetCellString(info.Col + info.ColumnInfos[i][j].Col, newRow, ((ColumnView)this.View).GetRowCellDisplayText(handle, (GridColumn)info.ColumnInfos[i][j].Column));
+                                fProvider.SetCellString(info.Col + info.ColumnInfos[i][j].Col, newRow, ((ColumnView)this.View).GetRowCellDisplayText(handle, info.ColumnInfos[i][j].Column));
                             }
                             else
                             {
 
-                                string displayText = ((ColumnView)this.View).GetRowCellDisplayText(handle, (GridColumn)info.ColumnInfos[i][j].Column);
-                                object cellValue = ((ColumnView)this.View).GetRowCellValue(handle, (GridColumn)info.ColumnInfos[i][j].Column);
+                                string displayText = ((ColumnView)this.View).GetRowCellDisplayText(handle, info.ColumnInfos[i][j].Column);
+                                object cellValue = ((ColumnView)this.View).GetRowCellValue(handle, info.ColumnInfos[i][j].Column);
      
                                 string cellValueString = (cellValue != null) ? cellValue.ToString() : string.Empty;
                                 // ToString may return null, so this keeps the comparison above on

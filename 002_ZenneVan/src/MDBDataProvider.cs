@@ -1995,9 +1995,8 @@ namespace ZenneVan
         {
             IMDBColumn mdbCol = GetMDBColumnByFieldName(a_FieldName);
 
-            // 201 = adLongVarChar, 203 = adLongVarWChar
-            return ((mdbCol.RealProperties.Type == 201) ||
-                (mdbCol.RealProperties.Type == 203));
+            return ((mdbCol.RealProperties.Type == (int)OleDbType.LongVarChar) ||
+                (mdbCol.RealProperties.Type == (int)OleDbType.LongVarWChar));
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace ZenneVan
 
 			// Anchored on all four sides so the grid follows the control when it is resized after
 			// the initial size copied from ClientSize.
-			m_GridControl.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+			m_GridControl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
 			m_GridControl.UseEmbeddedNavigator = true;
 			m_GridControl.EmbeddedNavigator.Name = "";
 			m_GridControl.Location = new System.Drawing.Point(0, 0);

@@ -205,8 +205,8 @@ namespace ZenneVan
 
 		public void SetRowCellValue(ColumnView view, string fieldName, object value)
 		{
-			// Int32.MinValue stands for no focused row; writing is skipped in that case.
-			if (view.FocusedRowHandle != Int32.MinValue)
+			// Without a focused row, writing is skipped.
+			if (view.FocusedRowHandle != GridControl.InvalidRowHandle)
 				view.SetRowCellValue(view.FocusedRowHandle, fieldName, value);
 		}
 
@@ -850,7 +850,7 @@ namespace ZenneVan
 
 		public bool GetCurrentRowFieldValue(ColumnView view, string fieldName, ref object value)
 		{
-			if (view.FocusedRowHandle == Int32.MinValue)
+			if (view.FocusedRowHandle == GridControl.InvalidRowHandle)
 				return false;
 			GridColumn column = GetGridColumnByFieldName(view, fieldName);
 			if (column == null)
