@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress data types that ZenneVan uses: summary kinds, sort orders and the
-// selection event. Written from the callers in 001_ and 002_.
+// selection event. Written from the callers in DevExpressXtraGridViewsGrid and ZenneVan.
 using System;
 
 namespace DevExpress.Data
@@ -14,7 +14,7 @@ namespace DevExpress.Data
 
 	public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 
-	// Marker interfaces that 001's GridView part names in its base list.
+	// Marker interfaces that the project's GridView part names in its base list.
 	public interface IDataControllerRelationSupport { }
 	public interface IDataControllerValidationSupport { }
 }

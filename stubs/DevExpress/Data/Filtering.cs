@@ -1,6 +1,6 @@
 // Stand-in for the DevExpress filter criteria: binary conditions joined by And, their text form
 // ("[Name] Like 'ab%'", "[Qty] = 5"), parsing that text back, evaluation over a row, and the
-// DataSet WHERE text. Written from the callers in 001_ and 002_.
+// DataSet WHERE text. Written from the callers in DevExpressXtraGridViewsGrid and ZenneVan.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

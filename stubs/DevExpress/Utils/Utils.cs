@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress utility types that ZenneVan uses: formats, appearances, tooltips,
-// menu items, and the attributes 001's GridView part carries. Written from the callers.
+// menu items, and the attributes the project's GridView part carries. Written from the callers.
 using System;
 using System.Drawing;
 using System.Windows.Forms;

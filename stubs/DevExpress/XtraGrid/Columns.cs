@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress grid columns, their filters, sort info and summary items. Written
-// from the callers in 001_ and 002_.
+// from the callers in DevExpressXtraGridViewsGrid and ZenneVan.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -323,7 +323,7 @@ namespace DevExpress.XtraGrid
 		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 	}
 
-	// 001's GridView keeps one; nothing sorts groups by summary here.
+	// The project's GridView keeps one; nothing sorts groups by summary here.
 	public class GroupSummarySortInfoCollection
 	{
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the option objects, flags and small types of the DevExpress grid view that
-// ZenneVan and 001's GridView part use. Written from the callers.
+// ZenneVan and the project's GridView part use. Written from the callers.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -129,7 +129,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		}
 	}
 
-	// The view's style set; the grid keeps one for 001's ViewStyles property.
+	// The view's style set; the grid keeps one for the project's ViewStyles property.
 	public class ViewStyles { }
 
 	public class InitNewRowEventArgs : EventArgs

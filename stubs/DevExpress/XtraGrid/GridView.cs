@@ -1,7 +1,7 @@
-// Stand-in for the rest of the DevExpress GridView (001_ holds the part with its options, size
-// properties, focused column and filter-row criteria): grouping with group rows (negative
-// handles), summaries, the column and footer menus, the customization form, best fit, painting
-// and hit testing. Written from the callers.
+// Stand-in for the rest of the DevExpress GridView (DevExpressXtraGridViewsGrid holds the part
+// with its options, size properties, focused column and filter-row criteria): grouping with
+// group rows (negative handles), summaries, the column and footer menus, the customization form,
+// best fit, painting and hit testing. Written from the callers.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -22,7 +22,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 	public partial class GridView
 	{
-		// Fields behind 001's properties.
+		// Fields behind the project's GridView properties.
 		int fixedLineWidth = 2, indicatorWidth = -1, columnPanelRowHeight = -1, rowSeparatorHeight, footerPanelHeight = -1;
 		ScrollVisibility horzScrollVisibility = ScrollVisibility.Auto, vertScrollVisibility = ScrollVisibility.Auto;
 		int rowHeight = -1, groupRowHeight = -1, previewLineCount = -1, bestFitMaxRowCount = -1, defaultRelationIndex;
@@ -242,7 +242,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		}
 		#endregion
 
-		#region Members 001's part calls
+		#region Members the project's GridView part calls
 		protected void MakeColumnVisible(GridColumn a_Column) { LayoutChanged(); }
 		protected void UpdateCellViewInfo(int a_RowHandle, GridColumn a_Column, Point a_Point) { LayoutChanged(); }
 		protected void DoFocusedColumnChanged(GridColumn a_Old, GridColumn a_New) { LayoutChanged(); }
