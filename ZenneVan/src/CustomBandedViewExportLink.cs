@@ -2,7 +2,6 @@ using DevExpress.XtraGrid.Export;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.Utils;
 using DevExpress.XtraPrinting;
-using DevExpress.XtraGrid.Columns;
 using DevExpress.Utils.Drawing;
 using DevExpress.XtraExport;
 using System.Runtime.InteropServices;
